@@ -47,6 +47,12 @@ namespace BrivaTia.VPNServices
             psi.Arguments = openSslParams;
             try
             {
+                using (var process = Process.Start(psi))
+                {
+                    process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                    ret = process.ExitCode == 0;
+                }
             }
             catch (Exception)
             {

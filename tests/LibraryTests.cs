@@ -1,0 +1,75 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using BrivaTia.VPNServices;
+using NortaNiaBridge;
+using Xunit;
+
+namespace NortaNia.Tests
+{
+    public class DotRasTests
+    {
+        [Fact]
+        public void DialReachesTheServerAndHangsUp()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, DotRas.RasDialer.PptpPort);
+            listener.Start();
+            try
+            {
+                var ras = new BrivaTia.VPNServices.DotRas();
+                var connected = new ManualResetEventSlim();
+                ras.OnConnected += s => connected.Set();
+
+                Assert.True(ras.ConnectToDotRas("127.0.0.1", "user", "secret", "pptp"));
+                Assert.True(connected.Wait(10000));
+                var server = listener.AcceptTcpClient();
+                Assert.Contains(DotRas.RasConnection.GetActiveConnections(), c => c.EntryName == "BRABEZA PPTP");
+
+                ras.DisconnectFromDotRas();
+                Assert.Empty(DotRas.RasConnection.GetActiveConnections());
+                Assert.Equal(0, server.GetStream().Read(new byte[1], 0, 1));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void RefusedDialIsReportedAsAuthError()
+        {
+            var ras = new BrivaTia.VPNServices.DotRas();
+            var refused = new ManualResetEventSlim();
+            ras.OnAuthError += s => refused.Set();
+
+            Assert.True(ras.ConnectToDotRas("127.0.0.1", "user", "secret", "l2tp"));
+            Assert.True(refused.Wait(10000));
+            Assert.DoesNotContain(DotRas.RasConnection.GetActiveConnections(), c => c.EntryName == "BRABEZA L2TP");
+        }
+    }
+
+    public class BridgeTests
+    {
+        [Fact]
+        public void UnreachableServiceIsReportedAndConnectFails()
+        {
+            using (var sender = new EventSender("NoSuchPipe"))
+            {
+                var unreachable = 0;
+                sender.OnServiceNotReachable += s => unreachable++;
+                Assert.False(sender.ConnectToVpnServer(new VpnServerConnectionParams { ServerIp = "127.0.0.1" }));
+                Assert.Equal(1, unreachable);
+            }
+        }
+    }
+
+    public class HelpersTests
+    {
+        [Fact]
+        public void NameServerChangeRefusesTheLookupErrorMarker()
+        {
+            Assert.False(Helpers.ChangeNsAndNotify("eth0", "ERR", "8.8.8.8"));
+        }
+    }
+}
