@@ -324,7 +324,7 @@ namespace NortaNia
             {
                 // Only the first reported network is inspected. Only the two RAS entry names that
                 // GetActiveIP also matches lead to a disconnect.
-                if (newNetworks.ToList()[0].InterfaceName == "EXPRESSVPN PPTP" || newNetworks.ToList()[0].InterfaceName == "EXPRESSVPN L2TP")
+                if (newNetworks.ToList()[0].InterfaceName == "BRABEZA PPTP" || newNetworks.ToList()[0].InterfaceName == "BRABEZA L2TP")
                 {
                     this.Invoke(new MethodInvoker(() =>
                     {
@@ -548,7 +548,7 @@ namespace NortaNia
                     {
                         foreach (RasConnection ras in RasConnection.GetActiveConnections())
                         {
-                            if (ras.EntryName == "EXPRESSVPN PPTP" || ras.EntryName == "EXPRESSVPN L2TP")
+                            if (ras.EntryName == "BRABEZA PPTP" || ras.EntryName == "BRABEZA L2TP")
                             {
                                 // The projection can be null while the entry is still negotiating.
                                 // In that case the loop moves on to the next active connection.

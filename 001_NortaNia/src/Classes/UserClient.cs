@@ -25,7 +25,7 @@ namespace NortaNia.Classes
         public static Product product = new Product();
         public static bool IsLogin = false;
 
-        public static object Servers = null;
+        public static dynamic Servers = null;
         public static string realCountry = null, realIp = null;
         public static string countryCode, country, ip, domain, protocole, key, certificate;
 
