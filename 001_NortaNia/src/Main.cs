@@ -1284,7 +1284,7 @@ namespace NortaNia
                 toolStripButton1.ImageAlign = ContentAlignment.MiddleLeft;
                 toolStripButton1.Name = "toolStripButton1";
                 toolStripButton1.Text = Resources.Automatique;
-                toolStripButton1.Image = Image.FromFile(Util.FlagsPath + "\\" + "earth.png");
+                toolStripButton1.Image = Image.FromStream(File.OpenRead(Util.FlagsPath + "\\" + "earth.png"));
                 toolStripButton1.TextAlign = ContentAlignment.MiddleRight;
                 toolStripButton1.Click += (ss, ee) =>
                 {
@@ -1322,12 +1322,12 @@ namespace NortaNia
                             if (file.ToLower() == server["flag"].ToLower())
                             {
 
-                                toolStripButton.Image = Bitmap.FromFile(Util.FlagsPath + "\\" + server["flag"].ToLower());
+                                toolStripButton.Image = Bitmap.FromStream(File.OpenRead(Util.FlagsPath + "\\" + server["flag"].ToLower()));
                                 break;
                             }
                             if (server["flag"].ToLower() == "")
                             {
-                                toolStripButton.Image = Image.FromFile(Util.FlagsPath + "\\" + "unkown.png");
+                                toolStripButton.Image = Image.FromStream(File.OpenRead(Util.FlagsPath + "\\" + "unkown.png"));
                                 break;
                             }
                         }

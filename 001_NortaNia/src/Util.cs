@@ -204,7 +204,8 @@ namespace NortaNia
         {
             // The source is drawn into a new bitmap so the file is released on dispose. It is
             // stretched to the box size, ignoring aspect ratio.
-            using (var bmpTemp = new Bitmap(path))
+            using (var file = System.IO.File.OpenRead(path))
+            using (var bmpTemp = new Bitmap(file))
             {
                 var scaled = new Bitmap(pictureBox1.Width, pictureBox1.Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                 using (var gr = Graphics.FromImage(scaled))
