@@ -46,6 +46,8 @@ namespace NortaNia
             NotifyIcon1.Visible = true;
             NotifyIcon1.DoubleClick += (s, e) => { Show(); Activate(); };
             FormClosed += (s, e) => NotifyIcon1.Visible = false;
+            // Environment.Exit would otherwise leave the icon to Mono's finalizer, which hangs in X11.
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => NotifyIcon1.Dispose();
             Load += MainFrm_Load;
         }
 
