@@ -64,6 +64,34 @@ namespace NortaNia.Tests
         }
     }
 
+    public class NetworkDetectorTests
+    {
+        private static void Ip(string args)
+        {
+            using (var ip = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ip", args) { UseShellExecute = false }))
+            {
+                ip.WaitForExit();
+                Assert.Equal(0, ip.ExitCode);
+            }
+        }
+
+        [Fact]
+        public void ReportsAnInterfaceThatWentAway()
+        {
+            Ip("link add nortatest0 type veth peer name nortatest1");
+            BrivaTia.Network.NetworkInfo[] gone = null;
+            var reported = new ManualResetEventSlim();
+            using (var detector = new BrivaTia.Network.NetworkDetector { Interval = 200 })
+            {
+                detector.networkDisconnected += networks => { gone = networks; reported.Set(); };
+                detector.Enabled = true;
+                Ip("link del nortatest0");
+                Assert.True(reported.Wait(10000));
+            }
+            Assert.Contains(gone, n => n.InterfaceName == "nortatest0");
+        }
+    }
+
     public class HelpersTests
     {
         [Fact]

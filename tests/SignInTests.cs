@@ -20,6 +20,7 @@ namespace NortaNia.Tests
             Directory.CreateDirectory(_dir);
             var paid = "{ \"id\": \"7\", \"name\": \"Premium\", \"total\": \"59.99\", \"date_start\": \"2026-01-01\", \"date_end\": \"2027-01-01\" }";
             File.WriteAllText(Path.Combine(_dir, "users.json"), "{" +
+                "\"free\": { \"password\": \"pw\", \"email\": \"f@example.org\", \"status\": \"1\", \"confirmed\": \"1\", \"product\": null }," +
                 "\"paid\": { \"password\": \"pw\", \"email\": \"paid@example.org\", \"status\": \"1\", \"confirmed\": \"1\", \"product\": " + paid + " }," +
                 "\"unconfirmed\": { \"password\": \"pw\", \"email\": \"u@example.org\", \"status\": \"1\", \"confirmed\": \"0\", \"product\": null }," +
                 "\"pending\": { \"password\": \"pw\", \"email\": \"p@example.org\", \"status\": \"0\", \"confirmed\": \"1\", \"product\": null }," +
@@ -42,6 +43,7 @@ namespace NortaNia.Tests
         }
     }
 
+    [Collection("Client")]
     public class SignInTests : IClassFixture<AccountServerFixture>
     {
         public SignInTests(AccountServerFixture server)
