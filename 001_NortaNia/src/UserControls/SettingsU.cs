@@ -11,7 +11,7 @@ namespace NortaNia.UserControls
     /// Edits the settings Main reads; each change is saved at once, and a protocol change is used by
     /// the next connect.
     /// </summary>
-    public class SettingsU : UserControl
+    public class SettingsU : SubScreen
     {
         public static readonly string[] Protocols = { "OpenVPN UDP", "OpenVPN TCP", "PPTP", "L2TP" };
         public static readonly string[] Languages = { "en", "fr", "de" };
@@ -19,14 +19,8 @@ namespace NortaNia.UserControls
         private int _top = 60;
 
         public SettingsU()
+            : base("Settings")
         {
-            Size = new Size(376, 600);
-            BackColor = Color.FromArgb(237, 237, 237);
-            var back = new Button { Text = "<", Location = new Point(8, 8), Size = new Size(40, 40), FlatStyle = FlatStyle.Flat };
-            back.Click += (s, e) => Util.BackV2(this);
-            Controls.Add(back);
-            Controls.Add(new Label { Text = "Settings", Location = new Point(60, 14), Size = new Size(280, 28), Font = new Font(Font.FontFamily, 14), ForeColor = Color.FromArgb(10, 142, 220) });
-
             AddChoice("Protocol", Protocols, Settings.Default.SelectedProt, value =>
             {
                 Settings.Default.SelectedProt = value;
