@@ -180,11 +180,9 @@ namespace BrivaTia.Helpers
 
         public static List<IpAddresssWithMask> ResolveIp(ReadOnlyCollection<string> ipOrHostList)
         {
-            var result = new List<IpAddresssWithMask>();
-            if (ipOrHostList != null)
-                foreach (var ipOrHost in ipOrHostList)
-                    result.AddRange(ResolveIp(ipOrHost).Where(ip => !result.Contains(ip)));
-            return result;
+            if (ipOrHostList == null)
+                return new List<IpAddresssWithMask>();
+            return ipOrHostList.SelectMany(ResolveIp).Distinct().ToList();
         }
 
         /// <summary>
