@@ -60,8 +60,9 @@ namespace OpenVpnStandIn
             Console.WriteLine("MANAGEMENT: TCP Socket listening on [AF_INET]{0}:{1}", management[0], management[1]);
 
             using (var client = listener.AcceptTcpClient())
-            using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
-            using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
+            using (var link = new CountingStream(client.GetStream()))
+            using (var reader = new StreamReader(link, Encoding.ASCII))
+            using (var writer = new StreamWriter(link, Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
             {
                 listener.Stop();
                 writer.WriteLine(">INFO:OpenVPN Management Interface stand-in");
@@ -93,16 +94,46 @@ namespace OpenVpnStandIn
                 }
 
                 Console.WriteLine("Initialization Sequence Completed");
-                // Counts what passed over the management link as the traffic of the session.
-                long received = 0, sent = 0;
+                // What passed over the management link so far is reported as the traffic of the session.
                 while (true)
                 {
                     Thread.Sleep(Math.Max(1, byteCountSeconds) * 1000);
-                    received += 1024;
-                    sent += 512;
-                    writer.WriteLine(">BYTECOUNT:{0},{1}", received, sent);
+                    writer.WriteLine(">BYTECOUNT:{0},{1}", link.BytesRead, link.BytesWritten);
                 }
             }
+        }
+
+        /// <summary>
+        /// The management link, counting the bytes read from it and written to it.
+        /// </summary>
+        private sealed class CountingStream : Stream
+        {
+            private readonly Stream _inner;
+            public long BytesRead, BytesWritten;
+
+            public CountingStream(Stream inner) { _inner = inner; }
+
+            public override int Read(byte[] buffer, int offset, int count)
+            {
+                var read = _inner.Read(buffer, offset, count);
+                BytesRead += read;
+                return read;
+            }
+
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                _inner.Write(buffer, offset, count);
+                BytesWritten += count;
+            }
+
+            public override void Flush() { _inner.Flush(); }
+            public override bool CanRead { get { return true; } }
+            public override bool CanWrite { get { return true; } }
+            public override bool CanSeek { get { return false; } }
+            public override long Length { get { throw new NotSupportedException(); } }
+            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+            public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+            public override void SetLength(long value) { throw new NotSupportedException(); }
         }
 
         private static string Unquote(string value)
