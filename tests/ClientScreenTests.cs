@@ -4,9 +4,11 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using BrivaTia.VPNServices;
 using Menu = NortaNia.Menu;
 using NortaNia.Classes;
 using NortaNia.Controls;
+using NortaNia.Forms;
 using NortaNia.Properties;
 using NortaNia.UserControls;
 using Xunit;
@@ -111,23 +113,200 @@ namespace NortaNia.Tests
             return _client.Frame.panel2.Controls.OfType<Label>().Any(l => l.Name == "notification" && l.Text == text);
         }
 
+        /// <summary>
+        /// Main disconnected with the chosen server and protocol, the options the reports turn on
+        /// switched off, and no notices left on screen.
+        /// </summary>
+        private Main Ready(string protocol)
+        {
+            Settings.Default.killSwitchBox = false;
+            Settings.Default.ReConAuto = false;
+            Settings.Default.FallProt = false;
+            UserClient.protocole = protocol;
+            UserClient.country = "Germany-Berlin";
+            UserClient.ip = "127.0.0.3";
+            UserClient.countryCode = "DE.png";
+            UserClient.key = "k";
+            UserClient.certificate = "c";
+            _client.Ui(() => _client.Frame.panel2.Controls.OfType<Label>().ToList().ForEach(l => _client.Frame.panel2.Controls.Remove(l)));
+            Assert.Equal("Disconnected", Tag());
+            return _client.Main;
+        }
+
+        private string Tag()
+        {
+            return (string)_client.Ui(() => ClientFixture.Field<Button>(_client.Main, "button3").Tag);
+        }
+
+        private string AddressLabel()
+        {
+            return _client.Ui(() => ClientFixture.Field<Label>(_client.Main, "IpLabelTxt").Text);
+        }
+
+        /// <summary>
+        /// The service's report, made as WCF makes it: a call of the bridge's callback on a worker thread.
+        /// </summary>
+        private static System.Threading.Tasks.Task Report(ConnectionStatus status)
+        {
+            return System.Threading.Tasks.Task.Run(() => ObjectHolder.NortaNiaCom.OnConnectionStatusChanged(
+                new ConnectionStatusChangedEventArgs { CurrentConnectionStatus = status }));
+        }
+
+        private void Connected()
+        {
+            Report(ConnectionStatus.Connected);
+            _client.Until(() => Notified("Connected successfully") && AddressLabel().EndsWith(" (protected)"), "the connect was not shown");
+            Assert.Equal("Connected", Tag());
+        }
+
+        private void LoadingGone()
+        {
+            _client.Until(() => _client.Main.Controls.OfType<Panel>().All(p => p.BackgroundImage == null), "the loading cover stayed");
+        }
+
         [Theory]
         [InlineData("OpenVPN UDP")]
         [InlineData("PPTP")]
         [InlineData("L2TP")]
         public void ConnectReachesTheBridgeAndFallsBackWhenTheServiceIsUnreachable(string protocol)
         {
-            var main = _client.Main;
-            _client.Ui(() =>
-            {
-                _client.Frame.panel2.Controls.OfType<Label>().ToList().ForEach(l => _client.Frame.panel2.Controls.Remove(l));
-                UserClient.protocole = protocol.ToLower();
-                ClientFixture.Call(main, "button3_Click", null, EventArgs.Empty);
-            });
+            var main = Ready(protocol.ToLower());
+            _client.Ui(() => ClientFixture.Call(main, "button3_Click", null, EventArgs.Empty));
             _client.Until(() => Notified("Service Not Reachable"), "no unreachable notice");
-            _client.Until(() => main.Controls.OfType<Panel>().All(p => p.BackgroundImage == null), "the loading cover stayed");
-            Assert.Equal("Disconnected", _client.Ui(() => ClientFixture.Field<Button>(main, "button3").Tag));
+            LoadingGone();
+            Assert.Equal("Disconnected", Tag());
             Assert.Equal("0", Main.connected_yes);
+        }
+
+        [Fact]
+        public void ConnectedAndDisconnectedReportsShowTheSessionState()
+        {
+            Ready("openvpn udp");
+            Settings.Default.LastCountry = Settings.Default.LastIp = "";
+            Connected();
+            Assert.Equal("1", Main.connected_yes);
+            Assert.True(_client.Frame.DisconnectStripMenuItem.Enabled);
+            Assert.False(_client.Frame.ConnectStripMenuItem.Enabled);
+            Settings.Default.Reload();
+            Assert.Equal("Germany-Berlin", Settings.Default.LastCountry);
+            Assert.Equal("127.0.0.3", Settings.Default.LastIp);
+
+            Report(ConnectionStatus.Disconnected).Wait();
+            _client.Until(() => Notified("Disconnected"), "no disconnected notice");
+            Assert.EndsWith(" (not protected)", AddressLabel());
+            Assert.Equal("Disconnected", Tag());
+            Assert.Equal("0", Main.connected_yes);
+        }
+
+        [Theory]
+        [InlineData(ConnectionStatus.WrongCredentials, "Authentication failed", true)]
+        [InlineData(ConnectionStatus.TIMEOUT, "Connection timed out", true)]
+        [InlineData(ConnectionStatus.GuiDropped, "Connection dropped", true)]
+        [InlineData(ConnectionStatus.WrongCredentials, "Authentication failed", false)]
+        public void FailedReportTriesTheFallbackProtocolWhenItIsOn(ConnectionStatus status, string notice, bool fallBack)
+        {
+            var main = Ready("openvpn udp");
+            Settings.Default.FallProt = fallBack;
+            Settings.Default.SelectedFallProt = "PPTP";
+            typeof(Main).GetField("falled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, false);
+
+            Report(status).Wait();
+            if (fallBack)
+            {
+                _client.Until(() => Notified("Switching protocol to PPTP") && Notified("Service Not Reachable") && Notified(notice),
+                    "no switch to the fallback protocol");
+                Assert.Equal("pptp", UserClient.protocole);
+                LoadingGone();
+            }
+            else
+            {
+                _client.Until(() => Notified(notice), "no notice of the report");
+                Assert.False(_client.Ui(() => Notified("Switching protocol to PPTP")));
+                Assert.Equal("openvpn udp", UserClient.protocole);
+            }
+            Assert.EndsWith(" (not protected)", AddressLabel());
+            Assert.Equal("Disconnected", Tag());
+        }
+
+        [Fact]
+        public void TapNotFoundAsksToInstallOrRepairTheAdapter()
+        {
+            Ready("openvpn udp");
+            var report = Report(ConnectionStatus.TapNotFound);
+            Form question = null;
+            _client.Until(() => (question = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "TAP adapter")) != null,
+                "no question about the TAP adapter");
+            Assert.True(_client.Ui(() => Notified("No TAP adapter found")));
+            question.Invoke(new Action(() => question.DialogResult = DialogResult.Cancel));
+            Assert.True(report.Wait(10000));
+            Assert.Equal("Disconnected", Tag());
+        }
+
+        [Theory]
+        [InlineData("wlan", "BRABEZA PPTP")]
+        [InlineData("wifi", "wlan0")]
+        public void LostNetworkEndsTheRasSession(string detector, string interfaceName)
+        {
+            var main = Ready("pptp");
+            Connected();
+            Assert.Equal("1", Main.itIsDotRas);
+
+            ClientFixture.Call(ClientFixture.Field<object>(main, detector), "Report", new object[] { new[] { interfaceName } });
+            _client.Until(() => Notified("Disconnecting..."), "the session was not ended");
+            Assert.Equal("Disconnected", Tag());
+            Assert.Equal("0", Main.connected_yes);
+            Assert.True(_client.Frame.ConnectStripMenuItem.Enabled);
+            Assert.False(_client.Frame.DisconnectStripMenuItem.Enabled);
+        }
+
+        /// <summary>
+        /// A connect whose tunnel is the machine's TAP interface (a veth named so, holding an
+        /// address), which the test then takes away again.
+        /// </summary>
+        private void ConnectedOverATunnelThatGoesAway()
+        {
+            NetworkDetectorTests.Ip("link add TAPnorta0 type veth peer name nortapeer0");
+            try
+            {
+                NetworkDetectorTests.Ip("addr add 127.0.0.9/32 dev TAPnorta0");
+                NetworkDetectorTests.Ip("link set nortapeer0 up");
+                NetworkDetectorTests.Ip("link set TAPnorta0 up");
+                typeof(Main).GetField("vpnIPData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_client.Main, null);
+                Connected();
+                _client.Until(() => ClientFixture.Field<string>(_client.Main, "vpnIPData") == "127.0.0.9", "the tunnel address was not taken");
+            }
+            finally
+            {
+                NetworkDetectorTests.Ip("link del TAPnorta0");
+            }
+        }
+
+        [Fact]
+        public void DroppedTunnelReconnectsWhenReconnectIsOn()
+        {
+            Ready("openvpn udp");
+            Settings.Default.ReConAuto = true;
+            ConnectedOverATunnelThatGoesAway();
+            _client.Until(() => Notified("Connection dropped") && Notified("Service Not Reachable"), "no new connect after the drop");
+            LoadingGone();
+            Assert.Equal("Disconnected", Tag());
+        }
+
+        [Fact]
+        public void DroppedTunnelTripsTheKillSwitch()
+        {
+            Ready("openvpn udp");
+            Settings.Default.killSwitchBox = true;
+            ConnectedOverATunnelThatGoesAway();
+            Form dialog = null;
+            _client.Until(() => (dialog = Application.OpenForms.OfType<KillSwitchFrm>().FirstOrDefault()) != null, "no kill-switch dialog");
+            Assert.True(_client.Ui(() => Notified("Kill switch activated")));
+            Assert.EndsWith(" (not protected)", AddressLabel());
+            Assert.Equal("0", Main.connected_yes);
+            _client.Ui(() => dialog.Close());
+            _client.Until(() => _client.Frame.ConnectStripMenuItem.Enabled && !_client.Frame.DisconnectStripMenuItem.Enabled,
+                "the tray still offers to disconnect");
+            Assert.Equal("Disconnected", Tag());
         }
 
         [Fact]

@@ -64,9 +64,11 @@ namespace NortaNia.Tests
         }
     }
 
+    // The client's screen tests add and remove an interface too.
+    [Collection("Client")]
     public class NetworkDetectorTests
     {
-        private static void Ip(string args)
+        internal static void Ip(string args)
         {
             using (var ip = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ip", args) { UseShellExecute = false }))
             {
