@@ -115,10 +115,11 @@ namespace NortaNia.Tests
 
         /// <summary>
         /// Main disconnected with the chosen server and protocol, the options the reports turn on
-        /// switched off, and no notices left on screen.
+        /// switched off, and no notices left on screen. A control touched off its UI thread throws.
         /// </summary>
         private Main Ready(string protocol)
         {
+            Control.CheckForIllegalCrossThreadCalls = true;
             Settings.Default.killSwitchBox = false;
             Settings.Default.ReConAuto = false;
             Settings.Default.FallProt = false;
@@ -199,13 +200,16 @@ namespace NortaNia.Tests
         }
 
         [Theory]
-        [InlineData(ConnectionStatus.WrongCredentials, "Authentication failed", true)]
-        [InlineData(ConnectionStatus.TIMEOUT, "Connection timed out", true)]
-        [InlineData(ConnectionStatus.GuiDropped, "Connection dropped", true)]
-        [InlineData(ConnectionStatus.WrongCredentials, "Authentication failed", false)]
-        public void FailedReportTriesTheFallbackProtocolWhenItIsOn(ConnectionStatus status, string notice, bool fallBack)
+        [InlineData(ConnectionStatus.WrongCredentials, "Authentication failed", true, false)]
+        [InlineData(ConnectionStatus.TIMEOUT, "Connection timed out", true, false)]
+        [InlineData(ConnectionStatus.GuiDropped, "Connection dropped", true, false)]
+        [InlineData(ConnectionStatus.GuiDropped, "Connection dropped", true, true)]
+        [InlineData(ConnectionStatus.WrongCredentials, "Authentication failed", false, false)]
+        public void FailedReportTriesTheFallbackProtocolWhenItIsOn(ConnectionStatus status, string notice, bool fallBack, bool established)
         {
             var main = Ready("openvpn udp");
+            if (established)
+                Connected();
             Settings.Default.FallProt = fallBack;
             Settings.Default.SelectedFallProt = "PPTP";
             typeof(Main).GetField("falled", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(main, false);
@@ -216,6 +220,8 @@ namespace NortaNia.Tests
                 _client.Until(() => Notified("Switching protocol to PPTP") && Notified("Service Not Reachable") && Notified(notice),
                     "no switch to the fallback protocol");
                 Assert.Equal("pptp", UserClient.protocole);
+                // The PPTP connect ran, not the disconnect of the dropped session.
+                Assert.Equal("1", Main.itIsDotRas);
                 LoadingGone();
             }
             else
@@ -263,7 +269,7 @@ namespace NortaNia.Tests
         /// A connect whose tunnel is the machine's TAP interface (a veth named so, holding an
         /// address), which the test then takes away again.
         /// </summary>
-        private void ConnectedOverATunnelThatGoesAway()
+        private void ConnectedOverATunnelThatGoesAway(Action beforeItGoes = null)
         {
             NetworkDetectorTests.Ip("link add TAPnorta0 type veth peer name nortapeer0");
             try
@@ -274,6 +280,7 @@ namespace NortaNia.Tests
                 typeof(Main).GetField("vpnIPData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(_client.Main, null);
                 Connected();
                 _client.Until(() => ClientFixture.Field<string>(_client.Main, "vpnIPData") == "127.0.0.9", "the tunnel address was not taken");
+                beforeItGoes?.Invoke();
             }
             finally
             {
@@ -290,6 +297,20 @@ namespace NortaNia.Tests
             _client.Until(() => Notified("Connection dropped") && Notified("Service Not Reachable"), "no new connect after the drop");
             LoadingGone();
             Assert.Equal("Disconnected", Tag());
+        }
+
+        [Fact]
+        public void ManualDisconnectStopsTheReconnectWatch()
+        {
+            Ready("openvpn udp");
+            Settings.Default.ReConAuto = true;
+            ConnectedOverATunnelThatGoesAway(() =>
+            {
+                _client.Until(() => ClientFixture.Field<System.Windows.Forms.Timer>(_client.Main, "vpnKillSearch").Enabled, "the watch did not start");
+                _client.Ui(() => _client.Frame.DisconnectStripMenuItem.PerformClick());
+            });
+            Assert.Equal("Disconnected", Tag());
+            Assert.False(_client.Ui(() => ClientFixture.Field<System.Windows.Forms.Timer>(_client.Main, "vpnKillSearch").Enabled));
         }
 
         [Fact]
@@ -344,6 +365,20 @@ namespace NortaNia.Tests
         }
 
         [Fact]
+        public void ScreenOpenedFromAWorkerAndBackPressedTwiceReturnsToMain()
+        {
+            Control.CheckForIllegalCrossThreadCalls = true;
+            var screen = _client.Ui(() => new SettingsU());
+            _client.Ui(() => Util.listUserControls.Clear());
+            System.Threading.Tasks.Task.Run(() => Util.Add(_client.Main, screen, null)).Wait();
+            Assert.True(_client.Ui(() => screen.Visible && !_client.Main.Visible));
+
+            _client.Ui(() => Util.BackV2(screen));
+            _client.Ui(() => Util.BackV2(screen));
+            Assert.True(_client.Ui(() => _client.Main.Visible && !_client.Frame.panel2.Controls.Contains(screen)));
+        }
+
+        [Fact]
         public void SettingsChangesAreSavedAndUsedByTheNextConnect()
         {
             var settings = _client.Ui(() => new SettingsU());
@@ -388,6 +423,22 @@ namespace NortaNia.Tests
             Assert.Equal("", Settings.Default.UsernameBox);
             Assert.False(Settings.Default.RememberMe);
             Assert.Equal(0, _client.Ui(() => _client.Frame.ConnectStripMenuItem.DropDownItems.Count));
+
+            // Signing in again without asking to be remembered keeps no password.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            _client.Ui(() =>
+            {
+                var login = _client.Frame.panel2.Controls.OfType<LogIn>().Single();
+                ClientFixture.Field<TextBox>(login, "UserNameTxt").Text = "free";
+                ClientFixture.Field<TextBox>(login, "PassWrdTxt").Text = "pw";
+                ClientFixture.Field<CheckBox>(login, "RememberChb").Checked = false;
+                ClientFixture.Click(ClientFixture.Field<Label>(login, "LogInLbl"));
+            });
+            _client.Until(() => _client.Frame.panel2.Controls.OfType<Main>().Any(m => m.Visible), "Main is not shown after the sign-in");
+            Settings.Default.Reload();
+            Assert.Equal("free", Settings.Default.UsernameBox);
+            Assert.Equal("", Settings.Default.PasswordBox);
+            Assert.True(Settings.Default.IsLogined);
         }
     }
 }

@@ -58,14 +58,21 @@ namespace NortaNia {
         private void LogInLbl_Click(object sender,EventArgs ee) {
 
             Control par = this.Parent.Parent;
+            // The fields are read here, on the UI thread; the worker below touches controls only
+            // through Invoke.
+            string userName = UserNameTxt.Text, password = PassWrdTxt.Text;
+            bool remember = RememberChb.Checked;
 
             Thread thrd = new Thread(new ThreadStart(() => {
-                if (UserNameTxt.Text != "" && PassWrdTxt.Text != "") {
-                    Loading loading = new Loading();
-                    this.Parent.Invoke(new Action(() => { this.Parent.Controls.Add(loading);  }));
-                    loading.Dock = DockStyle.Fill;
-                    loading.BringToFront();
-                    loading.Show();
+                if (userName != "" && password != "") {
+                    Loading loading = null;
+                    this.Parent.Invoke(new Action(() => {
+                        loading = new Loading();
+                        this.Parent.Controls.Add(loading);
+                        loading.Dock = DockStyle.Fill;
+                        loading.BringToFront();
+                        loading.Show();
+                    }));
 
 
                     UserClient cl = new UserClient();
@@ -73,19 +80,24 @@ namespace NortaNia {
 
 
                     if (CheckForInternetConnection()) {
-                        int result = cl.Login(UserNameTxt.Text,PassWrdTxt.Text);
+                        int result = cl.Login(userName,password);
                         if (result == 1) {
-                            Settings.Default.UsernameBox = UserNameTxt.Text;
-                            Settings.Default.PasswordBox = PassWrdTxt.Text;
-                            Settings.Default.RememberMe = RememberChb.Checked;
+                            Settings.Default.UsernameBox = userName;
+                            // The password is kept for the next start only when the user asks
+                            // to be remembered.
+                            Settings.Default.PasswordBox = remember ? password : "";
+                            Settings.Default.RememberMe = remember;
                             Settings.Default.IsLogined = true;
                             Settings.Default.Save();
+                            // The session's OpenVPN credentials file (--auth-user-pass).
                             StreamWriter sw = new StreamWriter(Application.UserAppDataPath + @"\data\acc.tmp");
                             sw.WriteLine(Settings.Default.UsernameBox);
-                            sw.WriteLine(Settings.Default.PasswordBox);
+                            sw.WriteLine(password);
                             sw.Close();
-                            Util.listUserControls.Clear();
-                            Util.Add(this,new Main(),null);
+                            this.Invoke(new Action(() => {
+                                Util.listUserControls.Clear();
+                                Util.Add(this,new Main(),null);
+                            }));
                         }
                         if (result == 0)
                         {

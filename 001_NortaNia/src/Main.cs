@@ -85,8 +85,6 @@ namespace NortaNia
             UserClient.protocole = Settings.Default.SelectedProt.ToLower();
 
             // Turns off the InvalidOperationException for touching controls from other threads.
-            // The service events and the worker lambdas in this class set control properties
-            // directly from non-UI threads.
             CheckForIllegalCrossThreadCalls = false;
 
             // The lookup result is read as dynamic, using the keys country, city, query and
@@ -131,23 +129,22 @@ namespace NortaNia
         }
 
         /// <summary>
-        /// The UI is reset on the event's own thread. Only the notification is marshalled to the UI
-        /// thread.
+        /// The UI is reset and the notification shown on the UI thread.
         /// </summary>
         private void NortaNiaCom_OnServiceOutDated(object sender)
         {
-            HandleDisconnected();
             this.Invoke(new Action(() =>
             {
+                HandleDisconnected();
                 NotificationManager.Show(Parent, "Service OutDated", Color.Red, 5000);
             }));
         }
 
         private void NortaNiaCom_OnServiceNotReachable(object sender)
         {
-            HandleDisconnected();
             this.Invoke(new Action(() =>
             {
+                HandleDisconnected();
                 NotificationManager.Show(Parent, "Service Not Reachable", Color.Red, 5000);
             }));
         }
@@ -176,14 +173,19 @@ namespace NortaNia
 
         private void NortaNiaCom_OnConnectionStatusChangedEvent(ConnectionStatusChangedEventArgs e)
         {
-            // Parent is read once here, on the event's thread, so that every branch and the worker
-            // lambda use the same container for notifications.
+            // The report is handled on the UI thread, which owns the controls it updates.
+            if (InvokeRequired)
+            {
+                Invoke(new Action(() => NortaNiaCom_OnConnectionStatusChangedEvent(e)));
+                return;
+            }
+            // Parent is read once here so that every branch and the worker lambda use the same
+            // container for notifications.
             var parent = Parent;
             if (e.CurrentConnectionStatus == ConnectionStatus.Connected)
             {
-                // The work after a successful connect runs on a worker thread. The control updates
-                // inside it depend on the cross-thread check being turned off in the constructor.
-                // Only the notification and the timer start are marshalled with Invoke.
+                // The work after a successful connect runs on a worker thread. Its control updates
+                // and the timer start are marshalled to the UI thread with Invoke.
                 TaskEx.Run(() =>
                 {
 
@@ -213,21 +215,24 @@ namespace NortaNia
                     this.Invoke(new Action(() =>
                     {
                         NotificationManager.Show(parent, Resources.ConSuc, Color.Green, 4000);
+                        MainFrm.Default.NotifyIcon1.ShowBalloonTip(4000, AppName, Resources.ConSuc + " \n " + Resources.NewIp + " : " + UserClient.ip, ToolTipIcon.Info);
+                        MainFrm.Default.NotifyIcon1.Icon = Resources.conicon;
+                        MainFrm.Default.Icon = Resources.conicon;
+                        MainFrm.Default.ConnectStripMenuItem.Enabled = false;
+                        MainFrm.Default.DisconnectStripMenuItem.Enabled = true;
+                        isClicked = true;
+                        button3.Tag = "Connected";
+                        button3.Image = (isClicked) ? Properties.Resources.on : Properties.Resources.off;
+                        IpLabelTxt.ForeColor = Color.FromArgb(30, 150, 36);
                     }));
-                    MainFrm.Default.NotifyIcon1.ShowBalloonTip(4000, AppName, Resources.ConSuc + " \n " + Resources.NewIp + " : " + UserClient.ip, ToolTipIcon.Info);
-                    MainFrm.Default.NotifyIcon1.Icon = Resources.conicon;
-                    MainFrm.Default.Icon = Resources.conicon;
-                    MainFrm.Default.ConnectStripMenuItem.Enabled = false;
-                    MainFrm.Default.DisconnectStripMenuItem.Enabled = true;
-                    isClicked = true;
-                    button3.Tag = "Connected";
-                    button3.Image = (isClicked) ? Properties.Resources.on : Properties.Resources.off;
-                    IpLabelTxt.ForeColor = Color.FromArgb(30, 150, 36);
                     UserClient.GetIpFromDomain("");
-                    IpLabelTxt.Text = UserClient.domain + Resources.Protected;
-                    CountryLblTxt.ForeColor = Color.FromArgb(30, 150, 36);
-                    CountryLblTxt.Text = UserClient.country;
-                    Util.InsertFlagIntoPB(UserClient.countryCode, CountryFlagPb);
+                    this.Invoke(new Action(() =>
+                    {
+                        IpLabelTxt.Text = UserClient.domain + Resources.Protected;
+                        CountryLblTxt.ForeColor = Color.FromArgb(30, 150, 36);
+                        CountryLblTxt.Text = UserClient.country;
+                        Util.InsertFlagIntoPB(UserClient.countryCode, CountryFlagPb);
+                    }));
                     Logs += "Connection successful!";
                     if (Settings.Default.killSwitchBox)
                     {
@@ -262,11 +267,10 @@ namespace NortaNia
             }
             else if (e.CurrentConnectionStatus == ConnectionStatus.GuiDropped && !Settings.Default.killSwitchBox)
             {
-                // The fallback protocol is tried before the UI is reset. Connect still sees the
-                // Tag left by the failed attempt, and it starts a new session only when that Tag
-                // is "Disconnected".
-                HandleFallBackProt();
+                // The UI is reset before the fallback protocol is tried: Connect starts a new
+                // session only when the Tag reads "Disconnected".
                 HandleDisconnected();
+                HandleFallBackProt();
                 this.Invoke(new Action(() =>
                 {
                     NotificationManager.Show(parent, Resources.ConDropped, Color.Red, 4000);
@@ -560,7 +564,7 @@ namespace NortaNia
                                 }
                             }
                         }
-                        if (ip != null)
+                        if (ip != "")
                         {
                             return ip.ToString();
                         }
@@ -706,7 +710,7 @@ namespace NortaNia
             // background thread when the application closes.
             Enabled = false;
             //stop the killswitch timer
-            if (Settings.Default.killSwitchBox)
+            if (Settings.Default.killSwitchBox || Settings.Default.ReConAuto)
             {
                 try
                 {
@@ -741,6 +745,7 @@ namespace NortaNia
             MainFrm.Default.DisconnectStripMenuItem.Enabled = false;
             if (exit)
             {
+                FinalizeService();
                 Environment.Exit(-1);
             }
             Enabled = true;
@@ -907,7 +912,7 @@ namespace NortaNia
                             ServerName = UserClient.country,
                             ServerPort = 1194,
                             UserName = Settings.Default.UsernameBox,
-                            UserPassword = Settings.Default.PasswordBox,
+                            UserPassword = UserClient.Passwoed,
                             ConnectionLost = ConnectionLostOperation.Retry,
                             SecureConnect = true,
                             SecureConnectMode = SecureConnectMode.ViaGT,
@@ -929,7 +934,7 @@ namespace NortaNia
                     else if ((button3.Tag.ToString() == "Connected"))
                     {
                         //stop the killswitch timer
-                        if (Settings.Default.killSwitchBox)
+                        if (Settings.Default.killSwitchBox || Settings.Default.ReConAuto)
                         {
                             try
                             {
@@ -978,7 +983,7 @@ namespace NortaNia
                             ServerName = UserClient.country,
                             ServerPort = 1194,
                             UserName = Settings.Default.UsernameBox,
-                            UserPassword = Settings.Default.PasswordBox,
+                            UserPassword = UserClient.Passwoed,
                             ConnectionLost = ConnectionLostOperation.Retry,
                             SecureConnect = true,
                             SecureConnectMode = SecureConnectMode.ViaGT,
@@ -1001,7 +1006,7 @@ namespace NortaNia
 
                     {
                         //stop the killswitch timer
-                        if (Settings.Default.killSwitchBox)
+                        if (Settings.Default.killSwitchBox || Settings.Default.ReConAuto)
                         {
                             try
                             {
@@ -1069,7 +1074,7 @@ namespace NortaNia
                             ServerName = UserClient.country,
                             ServerPort = 1194,
                             UserName = Settings.Default.UsernameBox,
-                            UserPassword = Settings.Default.PasswordBox,
+                            UserPassword = UserClient.Passwoed,
                             ConnectionLost = ConnectionLostOperation.Retry,
                             SecureConnect = true,
                             SecureConnectMode = SecureConnectMode.ViaGT,
@@ -1094,7 +1099,7 @@ namespace NortaNia
                     {
 
                         //stop the killswitch timer
-                        if (Settings.Default.killSwitchBox)
+                        if (Settings.Default.killSwitchBox || Settings.Default.ReConAuto)
                         {
                             try
                             {
@@ -1165,6 +1170,7 @@ namespace NortaNia
                 menu.label4.Click -= LogOutPnl_Click;
                 menu.LogOutPnl.Click += LogOutPnl_Click;
                 menu.label4.Click += LogOutPnl_Click;
+                panel1.Controls.OfType<Menu>().ToList().ForEach(old => old.Dispose());
                 panel1.Controls.Add(menu);
                 panel1.Hide();
                 panel1.Visible = true;
@@ -1370,7 +1376,6 @@ namespace NortaNia
             // process. Because that thread is a background thread, it cannot keep the process
             // alive on its own. OpenVPN sessions disconnect and exit directly, and with no session
             // the process exits at once.
-            FinalizeService();
             if (connected_yes != "0" && connected_yes != null)
             {
                 if (itIsDotRas == "1")
@@ -1388,11 +1393,13 @@ namespace NortaNia
                 else
                 {
                     ObjectHolder.NortaNiaCom.DisconnectFromVpnServer(true);
+                    FinalizeService();
                     Environment.Exit(-1);
                 }
             }
             else
             {
+                FinalizeService();
                 Environment.Exit(-1);
 
             }
@@ -1434,7 +1441,7 @@ namespace NortaNia
                 }
                 else
                 {
-                    if (Settings.Default.killSwitchBox)
+                    if (Settings.Default.killSwitchBox || Settings.Default.ReConAuto)
                     {
                         try
                         {

@@ -87,10 +87,6 @@ namespace NortaNia
             {
                 pnlUI.Controls.Add(_previousPanelContent);
                 _previousPanelContent.Show();
-                // The stored previous screen becomes the first control ever added, so repeated
-                // Back calls return there.
-                _previousPanelContent = listUserControls[0];
-
 
                 // Removes entries that share a Name, keeping the first of each, before the closed
                 // control is removed.
@@ -99,12 +95,22 @@ namespace NortaNia
                                                 .Select(y => y.FirstOrDefault())
                                                 .ToList();
                 listUserControls.Remove(ctrl);
+                // The stored previous screen becomes the first control still listed, or else the
+                // screen just restored, so repeated Back calls return there.
+                _previousPanelContent = listUserControls.FirstOrDefault() ?? _previousPanelContent;
             }
             pnlUI.ResumeLayout(false);
         }
 
         public static void Add(UserControl ctrl, UserControl usr, Form frm = null)
         {
+            // The whole change of screen runs on the UI thread that owns the window.
+            Control owner = (Control)frm ?? ctrl;
+            if (owner.InvokeRequired)
+            {
+                owner.Invoke(new Action(() => Add(ctrl, usr, frm)));
+                return;
+            }
             if (frm == null)
             {
                 ctrl.Hide();

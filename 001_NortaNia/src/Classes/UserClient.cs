@@ -136,6 +136,8 @@ namespace NortaNia.Classes
 					HttpWebResponse errorResponse = (HttpWebResponse)e.Response;
 					var reader = new StreamReader(errorResponse.GetResponseStream());
 					string s = reader.ReadToEnd();
+					reader.Dispose();
+					errorResponse.Close();
 					if(errorResponse.StatusCode == HttpStatusCode.NotFound)
 					{
 						return 0;

@@ -269,9 +269,7 @@ namespace NortaNia.UserControls
                         list.greenpnl.BackColor = Color.FromArgb(174, 255, 0);
                         list.limepnl.BackColor = Color.FromArgb(174, 255, 0);
                     }
-                    // Unlike the city list, the test here is strict, so a load of exactly 50 stays
-                    // in the second band.
-                    if (load > 50 && load <= 75)
+                    if (load >= 50 && load <= 75)
                     {
                         list.greenpnl.BackColor = Color.FromArgb(255, 228, 0);
                         list.limepnl.BackColor = Color.FromArgb(255, 228, 0);
