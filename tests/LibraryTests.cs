@@ -19,14 +19,19 @@ namespace NortaNia.Tests
             {
                 var ras = new BrivaTia.VPNServices.DotRas();
                 var connected = new ManualResetEventSlim();
+                var disconnected = 0;
                 ras.OnConnected += s => connected.Set();
+                ras.OnDisconnected += s => disconnected++;
 
                 Assert.True(ras.ConnectToDotRas("127.0.0.1", "user", "secret", "pptp"));
                 Assert.True(connected.Wait(10000));
                 var server = listener.AcceptTcpClient();
                 Assert.Contains(DotRas.RasConnection.GetActiveConnections(), c => c.EntryName == "BRABEZA PPTP");
+                Assert.Equal(ConnectionStatus.Connected, ras.ConnectStatus);
 
                 ras.DisconnectFromDotRas();
+                Assert.Equal(1, disconnected);
+                Assert.Equal(ConnectionStatus.NotConnected, ras.ConnectStatus);
                 Assert.Empty(DotRas.RasConnection.GetActiveConnections());
                 Assert.Equal(0, server.GetStream().Read(new byte[1], 0, 1));
             }

@@ -55,6 +55,21 @@ namespace NortaNia.Tests
         }
 
         [Fact]
+        public void DisposeEndsTheRunningOpenVpn()
+        {
+            var connected = new ManualResetEventSlim();
+            _vpn.OnConnected += s => connected.Set();
+            Assert.True(Connect("secret"));
+            Assert.True(connected.Wait(20000));
+            var running = (System.Diagnostics.Process)typeof(OpenVpn)
+                .GetField("_mOpenVpnEx", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(_vpn);
+            var process = System.Diagnostics.Process.GetProcessById(running.Id);
+
+            _vpn.Dispose();
+            Assert.True(process.WaitForExit(10000));
+        }
+
+        [Fact]
         public void RefusedLoginRaisesAuthError()
         {
             var refused = new ManualResetEventSlim();

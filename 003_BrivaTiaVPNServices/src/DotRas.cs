@@ -54,8 +54,8 @@ namespace BrivaTia.VPNServices
         private void HandleInitComplete()
         {
             // A dial that completes after DisconnectFromDotRas has begun does not raise
-            // OnConnected.
-            if (ConnectStatus != ConnectionStatus.Disconnecting)
+            // OnConnected. The stored status is read, as the getter reports the live connection.
+            if (_mConnectionStatus != ConnectionStatus.Disconnecting)
             {
                 ConnectStatus = ConnectionStatus.Connected;
                 if (OnConnected != null)
@@ -73,9 +73,9 @@ namespace BrivaTia.VPNServices
         /// </summary>
         private void HandleDisconected()
         {
-            // OnDisconnected is raised only when the status getter does not already report
-            // NotConnected.
-            if (ConnectStatus != ConnectionStatus.NotConnected)
+            // OnDisconnected is raised only when the stored status is not already NotConnected, so
+            // a dial that is cancelled and then reported raises it once.
+            if (_mConnectionStatus != ConnectionStatus.NotConnected)
             {
                 ConnectStatus = ConnectionStatus.NotConnected;
                 if (OnDisconnected != null)
@@ -192,7 +192,8 @@ namespace BrivaTia.VPNServices
 
             if (e.Connected)
             {
-                // connected
+                // connected: the status getter follows the connection of this dial's handle.
+                connection = RasConnection.GetActiveConnectionByHandle(connectionHandle);
                 HandleInitComplete();
                 return;
             }
@@ -307,8 +308,8 @@ namespace BrivaTia.VPNServices
                         try
                         {
                             Dialer.DialAsyncCancel();
-                            ConnectStatus = ConnectionStatus.NotConnected;
                             HandleDisconected();
+                            ConnectStatus = ConnectionStatus.NotConnected;
                         }
                         catch (Exception e)
                         {
@@ -322,8 +323,8 @@ namespace BrivaTia.VPNServices
                             if (connection.Handle.IsClosed == false)
                             {
                                 connection.HangUp();
-                                ConnectStatus = ConnectionStatus.NotConnected;
                                 HandleDisconected();
+                                ConnectStatus = ConnectionStatus.NotConnected;
                             }
                         }
                         catch (Exception e)

@@ -408,6 +408,11 @@ namespace BrivaTia.VPNServices
                 _mV6Locked = false;
             }
 
+            if (aLockType == LockType.LockPort)
+            {
+                _mPortLid = string.Empty;
+            }
+
             if (HelperFunctions.IsWinVistaOrGreater() == true)
             {
                 #region unlock everything

@@ -241,7 +241,7 @@ namespace BrivaTia.VPNServices
                                 baseRegistryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(
                                     "SYSTEM\\CurrentControlSet\\Control\\Class\\{4D36E972-E325-11CE-BFC1-08002BE10318}\\" +
                                     subKey,
-                                    RegistryKeyPermissionCheck.ReadWriteSubTree);
+                                    RegistryKeyPermissionCheck.ReadSubTree);
 
                                 if (baseRegistryKey != null)
                                 {
@@ -253,9 +253,10 @@ namespace BrivaTia.VPNServices
                                         if (baseRegistryKey.GetValue("MediaStatus", "999").ToString() == "0")
                                         {
                                             ret = MediaStatus.ApplicationControlled;
-                                            // The break leaves only the subkey loop, and the child
-                                            // key stays open. Later TAP adapters are still
-                                            // checked, but they can only set the same result.
+                                            baseRegistryKey.Close();
+                                            // The break leaves only the subkey loop. Later TAP
+                                            // adapters are still checked, but they can only set
+                                            // the same result.
                                             break;
                                         }
                                     }
@@ -383,7 +384,8 @@ namespace BrivaTia.VPNServices
                     IPInterfaceProperties adapterProperties = adapter.GetIPProperties();
                     if (adapterProperties != null)
                     {
-                        var p = adapterProperties.GetIPv4Properties();
+                        IPv4InterfaceProperties p = null;
+                        try { p = adapterProperties.GetIPv4Properties(); } catch (NetworkInformationException) { }
                         if (p != null)
                         {
                             indexes.Add(p.Index);
@@ -708,8 +710,8 @@ namespace BrivaTia.VPNServices
                     regKey.Close();
                     return true;
                 }
-                // Returns true even when no registry key was found and nothing changed.
-                return true;
+                // No registry key was found, so nothing changed.
+                return false;
             }
             return false;
         }

@@ -79,10 +79,9 @@ namespace BrivaTia.VPNServices
                 ExecOpenSsl(
                     string.Format(
                         "req -days 3650 -nodes -new -keyout \"{0}.key\" -out \"{0}.csr\" -config \"{1}\" -batch -subj \"/C=DE/O=ZentaVik VPN/OU=ZentaVik/CN={2}\"",
-                        keyPath, _mOpenSslConfigFile, userName))) ret = keyPath;
-            // ".csr" is always added, so on failure the result is ".csr" rather than an empty
-            // string.
-            return ret + ".csr";
+                        keyPath, _mOpenSslConfigFile, userName))) ret = keyPath + ".csr";
+            // An empty string means the request failed.
+            return ret;
         }
     }
 }

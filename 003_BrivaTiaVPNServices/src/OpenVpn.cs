@@ -83,7 +83,8 @@ namespace BrivaTia.VPNServices
             try
             {
                 if (!_mOpenVpnEx.HasExited)
-                    _mOpenVpnEx.Close();
+                    _mOpenVpnEx.Kill();
+                _mOpenVpnEx.Close();
             }
             catch (Exception exception)
             {
@@ -232,6 +233,7 @@ namespace BrivaTia.VPNServices
                         OnDebugDataAvailable("RESET EVENT");
                     waitHandle.Reset();
                 }
+                waitHandle.Close();
             }
 
             _mUserCaPath = userCertificateBasePath;
@@ -355,6 +357,7 @@ namespace BrivaTia.VPNServices
                         OnDebugDataAvailable("RESET EVENT");
                     waitHandle.Reset();
                 }
+                waitHandle.Close();
             }
 
             var openVpnParams = new StringBuilder();
@@ -407,6 +410,7 @@ namespace BrivaTia.VPNServices
                 var waitHandle = new ManualResetEvent(false) { SafeWaitHandle = new SafeWaitHandle(sigusr1Event, true) };
                 // Signaling the event asks the running process to shut down.
                 waitHandle.Set();
+                waitHandle.Close();
             }
 
             if (_mOpenVpnEx != null)
@@ -482,6 +486,8 @@ namespace BrivaTia.VPNServices
                             OnDisconnected(this);
                     break;
                 case ConnectionStatus.Connected:
+                    // A late exit line in the output then finds NotConnected and reports nothing.
+                    _mConnectionStatus = ConnectionStatus.NotConnected;
                     if (OnConnectionDropped != null)
                         OnConnectionDropped(this);
 
@@ -836,7 +842,10 @@ namespace BrivaTia.VPNServices
                     }
                 }
                 if (connectCounter > 20)
+                {
+                    client.Close();
                     return;
+                }
             }
 
             try
