@@ -182,8 +182,8 @@ namespace NortaNiaBridge {
         /// This is called before every command. It rebuilds when the factory is not open, and
         /// otherwise probes the service with a GetConnectionStatus round trip, so each command
         /// costs one extra call to the service. Any failure of the probe, including a null factory,
-        /// leads to a rebuild instead of an exception. Because InitPipe catches everything, this
-        /// method does not throw.
+        /// leads to a rebuild instead of an exception. Because InitPipe and DisconnectFromService
+        /// catch everything, this method does not throw.
         /// </summary>
         private void TestAndReInitPipe() {
             try {
@@ -198,6 +198,8 @@ namespace NortaNiaBridge {
                 }
             }
             catch (Exception) {
+                // The failed pipe is released before a new one is built.
+                this.DisconnectFromService();
                 this.InitPipe();
             }
         }
@@ -793,6 +795,13 @@ namespace NortaNiaBridge {
                 return;
             }
             catch (System.ServiceModel.EndpointNotFoundException) {
+                EventSender.NotifyEvent e = this.OnServiceNotReachable;
+                if ((e != null)) {
+                    e(this);
+                }
+                return;
+            }
+            catch (System.ServiceModel.ProtocolException) {
                 EventSender.NotifyEvent e = this.OnServiceNotReachable;
                 if ((e != null)) {
                     e(this);
