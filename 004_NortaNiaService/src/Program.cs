@@ -88,33 +88,37 @@ namespace NortaNiaService
         {
             try
             {
-                ServiceController sc = new ServiceController("VExpressService");
-                // Only a stopped service is started; one already starting or running is left
-                // alone.
-                if (sc.Status == ServiceControllerStatus.Stopped)
+                using (ServiceController sc = new ServiceController("VExpressService"))
                 {
-                    sc.Start();
-                    // Waits at most 10 seconds; a timeout is swallowed by the empty catch, so
-                    // install still returns normally.
-                    sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(10));
+                    // Only a stopped service is started; one already starting or running is left
+                    // alone.
+                    if (sc.Status == ServiceControllerStatus.Stopped)
+                    {
+                        sc.Start();
+                        // Waits at most 10 seconds; a timeout is swallowed by the empty catch, so
+                        // install still returns normally.
+                        sc.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(10));
+                    }
                 }
             }
             catch (Exception) { }
         }
         public static void StopService()
         {
-            ServiceController sc = new ServiceController();
-            sc.ServiceName = "VExpressService";
-            // A service in a pending state is not stopped here.
-            if (sc.Status == ServiceControllerStatus.Running)
+            using (ServiceController sc = new ServiceController())
             {
-                try
+                sc.ServiceName = "VExpressService";
+                // A service in a pending state is not stopped here.
+                if (sc.Status == ServiceControllerStatus.Running)
                 {
-                    sc.Stop();
-                    sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(60));                    
-                }
-                catch (System.InvalidOperationException)
-                {
+                    try
+                    {
+                        sc.Stop();
+                        sc.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(60));                    
+                    }
+                    catch (System.InvalidOperationException)
+                    {
+                    }
                 }
             }
         }
