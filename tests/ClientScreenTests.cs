@@ -333,12 +333,15 @@ namespace NortaNia.Tests
         [Fact]
         public void TrayServerMenuListsTheServersAndConnects()
         {
+            Ready("openvpn udp");
+            UserClient.country = null;
             var items = _client.Ui(() => _client.Frame.ConnectStripMenuItem.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray());
             Assert.Equal(new[] { "Automatic", "Germany" }, items);
 
             _client.Ui(() => _client.Frame.ConnectStripMenuItem.DropDownItems[1].PerformClick());
             Assert.Equal("Germany-Berlin", UserClient.country);
             _client.Until(() => Notified("Service Not Reachable"), "the tray connect did not reach the bridge");
+            LoadingGone();
         }
 
         [Fact]
