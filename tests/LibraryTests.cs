@@ -42,6 +42,43 @@ namespace NortaNia.Tests
         }
 
         [Fact]
+        public void AnotherRasConnectionOnTheMachineIsLeftUp()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, DotRas.RasDialer.PptpPort);
+            listener.Start();
+            var other = new BrivaTia.VPNServices.DotRas();
+            try
+            {
+                var otherUp = new ManualResetEventSlim();
+                other.OnConnected += s => otherUp.Set();
+                Assert.True(other.ConnectToDotRas("127.0.0.1", "other", "secret", "l2tp"));
+                Assert.True(otherUp.Wait(10000));
+
+                var ras = new BrivaTia.VPNServices.DotRas();
+                var connected = new ManualResetEventSlim();
+                ras.OnConnected += s => connected.Set();
+                Assert.True(ras.ConnectToDotRas("127.0.0.1", "user", "secret", "pptp"));
+                Assert.True(connected.Wait(10000));
+                Assert.Equal(ConnectionStatus.Connected, ras.ConnectStatus);
+
+                // A reconnect hangs up only this session's own connection.
+                connected.Reset();
+                Assert.True(ras.ConnectToDotRas("127.0.0.1", "user", "secret", "pptp"));
+                Assert.True(connected.Wait(10000));
+                Assert.Contains(DotRas.RasConnection.GetActiveConnections(), c => c.EntryName == "BRABEZA L2TP");
+
+                ras.Dispose();
+                Assert.Contains(DotRas.RasConnection.GetActiveConnections(), c => c.EntryName == "BRABEZA L2TP");
+                Assert.DoesNotContain(DotRas.RasConnection.GetActiveConnections(), c => c.EntryName == "BRABEZA PPTP");
+            }
+            finally
+            {
+                other.Dispose();
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void RefusedDialIsReportedAsAuthError()
         {
             var ras = new BrivaTia.VPNServices.DotRas();

@@ -70,6 +70,21 @@ namespace NortaNia.Tests
         }
 
         [Fact]
+        public void ConfigFileWithASpaceInItsPathIsLoaded()
+        {
+            var config = Path.Combine(_dir, "my server.ovpn");
+            File.WriteAllText(config, "client");
+            var listening = new ManualResetEventSlim();
+            var missing = false;
+            _vpn.OnCertificateMissing += s => { missing = true; listening.Set(); };
+            _vpn.OnDebugDataAvailable += line => { if (line.StartsWith("MANAGEMENT: TCP Socket listening")) listening.Set(); };
+
+            Assert.True(_vpn.ConnectToVpnServer(config));
+            Assert.True(listening.Wait(20000));
+            Assert.False(missing);
+        }
+
+        [Fact]
         public void RefusedLoginRaisesAuthError()
         {
             var refused = new ManualResetEventSlim();
@@ -99,7 +114,7 @@ namespace NortaNia.Tests
         [Fact]
         public void CreatesDiffieHellmanParameterFile()
         {
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + " keys");
             Directory.CreateDirectory(dir);
             try
             {

@@ -133,9 +133,9 @@ namespace BrivaTia.VPNServices
 
                 if (connection.Handle.IsClosed == false)
                 {
-                    // Replaces connection with the first active RAS connection on the machine.
-                    // First() throws InvalidOperationException when none is active.
-                    connection = RasConnection.GetActiveConnections().First();
+                    // Refreshes connection from the active connection of its own handle; the
+                    // status call throws once that connection is gone.
+                    connection = RasConnection.GetActiveConnectionByHandle(connection.Handle) ?? connection;
                     connection.GetConnectionStatus();
                     return ConnectionStatus.Connected;
                 }
@@ -149,16 +149,14 @@ namespace BrivaTia.VPNServices
         }
 
         /// <summary>
-        /// Hangs up the first active RAS connection, whichever entry it belongs to. Failures are
-        /// reported only through the debug event.
+        /// Hangs up the active RAS connection of the last dial, if any. Failures are reported only
+        /// through the debug event.
         /// </summary>
         public void Dispose()
         {
             try
             {
-                // First() throws when nothing is active, so that case always ends in the catch
-                // below.
-                connection = RasConnection.GetActiveConnections().First();
+                connection = RasConnection.GetActiveConnectionByHandle(connectionHandle);
                 if (connection != null )
                 connection.HangUp();
             }
@@ -193,7 +191,7 @@ namespace BrivaTia.VPNServices
             if (e.Connected)
             {
                 // connected: the status getter follows the connection of this dial's handle.
-                connection = RasConnection.GetActiveConnectionByHandle(connectionHandle);
+                connection = RasConnection.GetActiveConnectionByHandle(e.Handle);
                 HandleInitComplete();
                 return;
             }

@@ -30,7 +30,7 @@ namespace BrivaTia.VPNServices
         /// written to the registry takes effect without restarting the adapter.
         /// </summary>
         [DllImport("dhcpcsvc.dll", CharSet = CharSet.Auto, ExactSpelling = false, SetLastError = false)]
-        private static extern long DhcpNotifyConfigChange(string lpwszServerName, string lpwszAdapterName, bool bNewIpAddress, int dwIpIndex, long dwIpAddress, long dwSubNetMask, int nDhcpAction);
+        private static extern int DhcpNotifyConfigChange(string lpwszServerName, string lpwszAdapterName, bool bNewIpAddress, int dwIpIndex, int dwIpAddress, int dwSubNetMask, int nDhcpAction);
 
         #endregion
 
@@ -699,9 +699,9 @@ namespace BrivaTia.VPNServices
                     try
                     {
                         regKey.SetValue("NameServer", NsValue);
-                        // adapterName is passed to the notify call as given, even when the
-                        // registry key was found through the friendly name.
-                        Helpers.DhcpNotifyConfigChange(null, adapterName, false, 0, 0, 0, 0);
+                        // The notify call takes the adapter's GUID, the last part of the key's
+                        // name, so an adapter given by its friendly name is found as well.
+                        Helpers.DhcpNotifyConfigChange(null, regKey.Name.Substring(regKey.Name.LastIndexOf('\\') + 1), false, 0, 0, 0, 0);
                     }
                     catch
                     {

@@ -67,7 +67,7 @@ namespace BrivaTia.VPNServices
             var ret = string.Empty;
             // Keys are written to the output directory, not the OpenSSL folder.
             var keyFile = Path.Combine(_mKeyOutDir, string.Format("dh{0}.pem", MKeyStrengh));
-            if (ExecOpenSsl(string.Format("dhparam -out {0} {1}", keyFile, MKeyStrengh))) ret = keyFile;
+            if (ExecOpenSsl(string.Format("dhparam -out \"{0}\" {1}", keyFile, MKeyStrengh))) ret = keyFile;
             return ret;
         }
 

@@ -365,7 +365,7 @@ namespace BrivaTia.VPNServices
 
             //Add remote host
             openVpnParams.AppendFormat(
-                "--config {0} --service NortaNiaOVPNQuit --management 127.0.0.1 {1} --management-hold --management-query-passwords",
+                "--config \"{0}\" --service NortaNiaOVPNQuit --management 127.0.0.1 {1} --management-hold --management-query-passwords",
                 config, _mOpenVpnManagementPort);
 
             return ExecOpenVpn(openVpnParams.ToString().Trim());

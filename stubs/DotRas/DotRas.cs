@@ -235,13 +235,15 @@ namespace DotRas
 
     public class DialCompletedEventArgs : EventArgs
     {
-        public DialCompletedEventArgs(Exception error, bool timedOut, bool connected)
+        public DialCompletedEventArgs(RasHandle handle, Exception error, bool timedOut, bool connected)
         {
+            Handle = handle;
             Error = error;
             TimedOut = timedOut;
             Connected = connected;
         }
 
+        public RasHandle Handle { get; private set; }
         public Exception Error { get; private set; }
         public bool TimedOut { get; private set; }
         public bool Connected { get; private set; }
@@ -297,12 +299,12 @@ namespace DotRas
                 {
                     link.Close();
                     handle.IsClosed = true;
-                    result = new DialCompletedEventArgs(null, true, false);
+                    result = new DialCompletedEventArgs(handle, null, true, false);
                 }
                 else
                 {
                     RasConnection.Open(entry.Name, handle, link);
-                    result = new DialCompletedEventArgs(null, false, true);
+                    result = new DialCompletedEventArgs(handle, null, false, true);
                 }
             }
             catch (Exception e)
@@ -310,7 +312,7 @@ namespace DotRas
                 link.Close();
                 handle.IsClosed = true;
                 // A cancelled dial ends without an error.
-                result = new DialCompletedEventArgs(_link == null ? null : (e.InnerException ?? e), false, false);
+                result = new DialCompletedEventArgs(handle, _link == null ? null : (e.InnerException ?? e), false, false);
             }
             _busy = false;
             DialCompleted?.Invoke(this, result);

@@ -1,9 +1,9 @@
 // Stand-in for openvpn.exe, the OpenVPN host program, which cannot run here (no TAP adapter, no
 // server). It reads the command line that BrivaTia.VPNServices.OpenVpn builds, reports a missing
-// certificate or key file as OpenVPN does, serves the management interface on the --management port,
-// waits for "hold release", asks for the 'Auth' username and password, refuses an empty one with
-// AUTH_FAILED and exits, and otherwise reports "Initialization Sequence Completed" and then sends
-// >BYTECOUNT lines until it is killed.
+// config, certificate or key file as OpenVPN does, serves the management interface on the
+// --management port, waits for "hold release", asks for the 'Auth' username and password, refuses an
+// empty one with AUTH_FAILED and exits, and otherwise reports "Initialization Sequence Completed"
+// and then sends >BYTECOUNT lines until it is killed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,7 +28,7 @@ namespace OpenVpnStandIn
                     current.Add(arg);
             }
 
-            foreach (var file in new[] { "ca", "cert", "key", "tls-auth" })
+            foreach (var file in new[] { "config", "ca", "cert", "key", "tls-auth" })
             {
                 List<string> value;
                 if (options.TryGetValue(file, out value) && value.Count > 0 && !File.Exists(value[0]))
