@@ -65,12 +65,12 @@ namespace NortaNia
         public static List<string> netArr = new List<string>();
         //create randomize class
         private readonly Random rnd = new Random();
-        public static string itIsDotRas = Convert.ToString(0);
+        public static string itIsDotRas = "0";
         //string to append log messages to that shall be written to the log file if desired.
         private string Logs = "";
         //make sure that values are only set onShown.
         private bool wasShown = false;
-        public static string connected_yes = Convert.ToString(0);
+        public static string connected_yes = "0";
         //declare loaded for further use
         public static bool loaded = false;
         private WiFiDetector wifi = new WiFiDetector { Interval = 1000, Enabled = true };
@@ -190,7 +190,7 @@ namespace NortaNia
                 {
 
                     Screenshot.UnBlur(pnlLoading);
-                    connected_yes = Convert.ToString(1);
+                    connected_yes = "1";
                     Settings.Default.LastCountry = UserClient.country;
                     Settings.Default.LastIp = UserClient.ip;
                     Settings.Default.LastProtocole = UserClient.protocole;
@@ -206,11 +206,11 @@ namespace NortaNia
                     // compared as strings, never as numbers.
                     if (UserClient.protocole.Contains("openvpn"))
                     {
-                        itIsDotRas = Convert.ToString(0);
+                        itIsDotRas = "0";
                     }
                     else
                     {
-                        itIsDotRas = Convert.ToString(1);
+                        itIsDotRas = "1";
                     }
                     this.Invoke(new Action(() =>
                     {
@@ -398,7 +398,7 @@ namespace NortaNia
             }
             MainFrm.Default.NotifyIcon1.Icon = Resources.disicon;
             MainFrm.Default.Icon = Resources.disicon;
-            connected_yes = Convert.ToString(0);
+            connected_yes = "0";
             isClicked = false;
             button3.Tag = "Disconnected";
 
@@ -489,23 +489,15 @@ namespace NortaNia
             // Converts bytes to megabytes (1024 × 1024) and rounds to two decimals through a
             // format-and-parse round trip that uses the current culture both ways. For example,
             // 1,572,864 bytes gives 1.5, and 5,242,880 bytes gives 5.
-            double tempBytesToMegabytes = 0;
-            double mega = 0;
+            double mega = Bytes / 1024.0F / 1024.0F;
 
-            mega = Bytes / 1024.0F / 1024.0F;
-
-            tempBytesToMegabytes = double.Parse(mega.ToString("###,###,##0.00"));
-            return tempBytesToMegabytes;
+            return double.Parse(mega.ToString("###,###,##0.00"));
         }
         public double BytesToMegabyte(double Bytes)
         {
-            double tempBytesToMegabytes = 0;
-            double mega = 0;
+            double mega = Bytes / 1024.0F / 1024.0F;
 
-            mega = Bytes / 1024.0F / 1024.0F;
-
-            tempBytesToMegabytes = double.Parse(mega.ToString("###,###,##0.00"));
-            return tempBytesToMegabytes;
+            return double.Parse(mega.ToString("###,###,##0.00"));
         }
 
 
@@ -515,16 +507,14 @@ namespace NortaNia
             bool functionReturnValue = false;
             try
             {
-                object arrIP = null;
-                long i = 0;
                 long arrIPLength = 0;
-                arrIP = Microsoft.VisualBasic.Strings.Split(strIPAddress, ".", -1, Microsoft.VisualBasic.CompareMethod.Text);
+                string[] arrIP = Microsoft.VisualBasic.Strings.Split(strIPAddress, ".", -1, Microsoft.VisualBasic.CompareMethod.Text);
                 if (Microsoft.VisualBasic.Information.IsArray(arrIP))
                 {
-                    for (i = 0; i <= ((object[])arrIP).Length - 1; i++)
+                    for (long i = 0; i <= arrIP.Length - 1; i++)
                     {
                         arrIPLength += 1;
-                        Convert.ToByte(((object[])arrIP)[i]);
+                        Convert.ToByte(arrIP[i]);
                     }
                     functionReturnValue = arrIPLength == 4;
                 }
@@ -566,7 +556,7 @@ namespace NortaNia
                         }
                         if (ip != "")
                         {
-                            return ip.ToString();
+                            return ip;
                         }
                         if (adapter.NetworkInterfaceType == NetworkInterfaceType.Ppp && adapter.OperationalStatus == OperationalStatus.Up)
                         {
@@ -575,7 +565,7 @@ namespace NortaNia
                             {
                                 ip = adapter.GetIPProperties().UnicastAddresses[1].Address.ToString();
                             }
-                            return ip.ToString();
+                            return ip;
                         }
                     }
                     if ((UserClient.protocole.ToLower() == "openvpn tcp") || (UserClient.protocole.ToLower() == "openvpn udp"))
@@ -592,7 +582,7 @@ namespace NortaNia
                                 {
                                     ip = adapter.GetIPProperties().UnicastAddresses[1].Address.ToString();
                                 }
-                                return ip.ToString();
+                                return ip;
                             }
                             else if (adapter.OperationalStatus == OperationalStatus.Up)
                             {
@@ -601,7 +591,7 @@ namespace NortaNia
                                 {
                                     ip = adapter.GetIPProperties().UnicastAddresses[1].Address.ToString();
                                 }
-                                return ip.ToString();
+                                return ip;
                             }
                         }
                     }
@@ -625,15 +615,12 @@ namespace NortaNia
             vpnON = false;
             if (vpnIPData.ToString() != "")
             {
-                IPHostEntry host = default(IPHostEntry);
-                string ipAddress = "";
-                host = Dns.GetHostEntry(Dns.GetHostName());
+                IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
 
                 foreach (IPAddress IP in host.AddressList)
                 {
                     if (IP.AddressFamily.ToString() == "InterNetwork")
                     {
-                        ipAddress = IP.ToString();
                         if ((IP.ToString() == vpnIPData.Trim()))
                         {
                             vpnON = true;
@@ -656,7 +643,7 @@ namespace NortaNia
                     {
                         Logs += "\r\nVPN Connection Dropped...";
                         Logs += "\r\nVPN Kill Switch is activated!";
-                        connected_yes = Convert.ToString(0);
+                        connected_yes = "0";
                         isClicked = false;
                         button3.Tag = "Disconnected";
                         button3.Image = (isClicked) ? Properties.Resources.on : Properties.Resources.off;
@@ -686,14 +673,14 @@ namespace NortaNia
                             NotificationManager.Show(Parent, Resources.ConDropped, Color.Yellow, 4000);
                         }));
                         MainFrm.Default.NotifyIcon1.ShowBalloonTip(4000, AppName, Resources.ConDropped, ToolTipIcon.Info);
-                        connected_yes = Convert.ToString(0);
+                        connected_yes = "0";
                         isClicked = false;
                         // Tag must read "Disconnected" before Connect is called. Otherwise Connect
                         // takes its disconnect branch instead of starting a new session.
                         button3.Tag = "Disconnected";
                         button3.Image = (isClicked) ? Properties.Resources.on : Properties.Resources.off;
 
-                        connected_yes = Convert.ToString(0);
+                        connected_yes = "0";
                         Connect();
                     }
                 }
@@ -727,7 +714,7 @@ namespace NortaNia
 
             MainFrm.Default.NotifyIcon1.ShowBalloonTip(3000, AppName, Resources.Disconnected, ToolTipIcon.Info);
             //toggle variables that hold the current connection status
-            connected_yes = Convert.ToString(0);
+            connected_yes = "0";
 
             isClicked = false;
             button3.Tag = "Disconnected";
@@ -900,9 +887,9 @@ namespace NortaNia
                         showLoading();
 
                         MainFrm.Default.NotifyIcon1.ShowBalloonTip(int.MaxValue, AppName, Resources.Conecting, ToolTipIcon.Info);
-                        connected_yes = Convert.ToString(0);
+                        connected_yes = "0";
                         //set this variable to be able to perfor the proper disconnect for this protocol type later.
-                        itIsDotRas = Convert.ToString(1);
+                        itIsDotRas = "1";
 
 
                         VpnServerConnectionParams serverConnectionParams = new VpnServerConnectionParams()
@@ -959,7 +946,7 @@ namespace NortaNia
                         MainFrm.Default.NotifyIcon1.Icon = Resources.disicon;
                         MainFrm.Default.Icon = Resources.disicon;
                         //set this variable to indicate that the connection is not active
-                        connected_yes = Convert.ToString(0);
+                        connected_yes = "0";
                         MainFrm.Default.ConnectStripMenuItem.Enabled = true;
                         MainFrm.Default.DisconnectStripMenuItem.Enabled = false;
                     }
@@ -974,8 +961,8 @@ namespace NortaNia
 
                         MainFrm.Default.NotifyIcon1.ShowBalloonTip(int.MaxValue, AppName, Resources.Conecting, ToolTipIcon.Info);
 
-                        itIsDotRas = Convert.ToString(1);
-                        connected_yes = Convert.ToString(0);
+                        itIsDotRas = "1";
+                        connected_yes = "0";
                         VpnServerConnectionParams serverConnectionParams = new VpnServerConnectionParams()
                         {
                             ServerIp = UserClient.ip,
@@ -1033,7 +1020,7 @@ namespace NortaNia
                         //set this variable to indicate that the connection is not active
                         MainFrm.Default.ConnectStripMenuItem.Enabled = true;
                         MainFrm.Default.DisconnectStripMenuItem.Enabled = false;
-                        connected_yes = Convert.ToString(0);
+                        connected_yes = "0";
                     }
 
                 }
@@ -1046,10 +1033,10 @@ namespace NortaNia
                         showLoading();
 
                         UserClient.GetIpFromDomain(UserClient.ip);
-                        itIsDotRas = Convert.ToString(0);
+                        itIsDotRas = "0";
                         MainFrm.Default.NotifyIcon1.ShowBalloonTip(int.MaxValue, AppName, Resources.Conecting, ToolTipIcon.Info);
                         //write the client certificate files
-                        connected_yes = Convert.ToString(0);
+                        connected_yes = "0";
                         // The certificate files must be written before ConnectToVpnServer runs,
                         // because the parameters below point to this data folder for them.
                         myConnection();
@@ -1111,7 +1098,7 @@ namespace NortaNia
                         }
                         ObjectHolder.NortaNiaCom.DisconnectFromVpnServer(true);
                         //toggle variables that hold the current connection status
-                        connected_yes = Convert.ToString(0);
+                        connected_yes = "0";
                         button3.Tag = "Disconnected";
                         MainFrm.Default.ConnectStripMenuItem.Enabled = true;
                         MainFrm.Default.DisconnectStripMenuItem.Enabled = false;
@@ -1452,7 +1439,7 @@ namespace NortaNia
                         }
                     }
                     ObjectHolder.NortaNiaCom.DisconnectFromVpnServer(true);
-                    connected_yes = Convert.ToString(0);
+                    connected_yes = "0";
                     isClicked = false;
                     button3.Tag = "Disconnected";
                     button3.Image = (isClicked) ? Properties.Resources.on : Properties.Resources.off;

@@ -55,13 +55,11 @@ namespace NortaNia
                         Url = Settings.Default.UrlApi + "store/logs"
                     });
 
-                    // Building the path once means the check and the creation always use the same
-                    // folder.
-                    if (!Directory.Exists(Application.UserAppDataPath + String.Format(@"\data")))
+                    if (!Directory.Exists(Application.UserAppDataPath + @"\data"))
                     {
 
 
-                        Directory.CreateDirectory(Application.UserAppDataPath + String.Format(@"\data"));
+                        Directory.CreateDirectory(Application.UserAppDataPath + @"\data");
                     }
 
                     Application.EnableVisualStyles();

@@ -71,7 +71,6 @@ namespace NortaNia.Classes
                 return 5;
             }
 
-            Passwoed = Passwoed;
             loginStatus = 1;
             Settings.Default.Src = response;
             Settings.Default.Product = product;
@@ -98,9 +97,9 @@ namespace NortaNia.Classes
             // Random location
             if (!Settings.Default.RememSelectedLoc)
             {
-                var randomItem = (Servers as dynamic)[new Random().Next((Servers as dynamic).Length)];
-                var cities = (randomItem as dynamic)["cities"];
-                var endItem = (cities as dynamic)[new Random().Next(cities.Length)];
+                var randomItem = Servers[new Random().Next(Servers.Length)];
+                var cities = randomItem["cities"];
+                var endItem = cities[new Random().Next(cities.Length)];
                 country = randomItem["name"] + "-" +  endItem["city"];
                 ip = endItem["domain"];
                 countryCode = randomItem["flag"];
@@ -181,7 +180,6 @@ namespace NortaNia.Classes
                 return 5;
             }
 
-            Passwoed = Passwoed;
             loginStatus = 1;
             Settings.Default.Product = product;
             Settings.Default.Save();
@@ -193,9 +191,9 @@ namespace NortaNia.Classes
             // Random location
             if (!Settings.Default.RememSelectedLoc)
             {
-                var randomItem = (Servers as dynamic)[new Random().Next((Servers as dynamic).Length)];
-                var cities = (randomItem as dynamic)["cities"];
-                var endItem = (cities as dynamic)[new Random().Next(cities.Length)];
+                var randomItem = Servers[new Random().Next(Servers.Length)];
+                var cities = randomItem["cities"];
+                var endItem = cities[new Random().Next(cities.Length)];
                 country = randomItem["name"] + "-" + endItem["city"];
                 ip = endItem["domain"];
                 countryCode = randomItem["flag"];
