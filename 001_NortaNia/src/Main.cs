@@ -302,7 +302,7 @@ namespace NortaNia
                 {
                     NotificationManager.Show(Parent, Resources.NoTap, Color.Red, 4000);
                 }));
-                HnadleInstallTap(Resources.NoTapTitle, Resources.NoTapMsg);
+                HandleInstallTap(Resources.NoTapTitle, Resources.NoTapMsg);
             }
             else if (e.CurrentConnectionStatus == ConnectionStatus.TapDisabled)
             {
@@ -313,7 +313,7 @@ namespace NortaNia
                     NotificationManager.Show(Parent, Resources.TapDesac, Color.Red, 4000);
                 }));
 
-                HnadleInstallTap(Resources.NoTapTitle, Resources.NoTapMsg);
+                HandleInstallTap(Resources.NoTapTitle, Resources.NoTapMsg);
             }
             else if (e.CurrentConnectionStatus == ConnectionStatus.Unknown)
             {
@@ -367,7 +367,7 @@ namespace NortaNia
                 Connect();
             }
         }
-        private void HnadleInstallTap(string title, string msg)
+        private void HandleInstallTap(string title, string msg)
         {
             // Yes runs the TAP installer, No runs the repair script in the background, and Cancel
             // leaves things as they are.
@@ -458,7 +458,7 @@ namespace NortaNia
         /// Groups[1].Value is an empty string and an empty file is written. Existing files are
         /// always overwritten. The method always returns null.
         /// </summary>
-        public object myConnection()
+        public object WriteCertificateFiles()
         {
             //parse the certificates to find between the tags
             Match m = Regex.Match(UserClient.certificate, @"<ca>([\s\S]*?)<\/ca>");
@@ -899,7 +899,7 @@ namespace NortaNia
                             ServerName = UserClient.country,
                             ServerPort = 1194,
                             UserName = Settings.Default.UsernameBox,
-                            UserPassword = UserClient.Passwoed,
+                            UserPassword = UserClient.Password,
                             ConnectionLost = ConnectionLostOperation.Retry,
                             SecureConnect = true,
                             SecureConnectMode = SecureConnectMode.ViaGT,
@@ -970,7 +970,7 @@ namespace NortaNia
                             ServerName = UserClient.country,
                             ServerPort = 1194,
                             UserName = Settings.Default.UsernameBox,
-                            UserPassword = UserClient.Passwoed,
+                            UserPassword = UserClient.Password,
                             ConnectionLost = ConnectionLostOperation.Retry,
                             SecureConnect = true,
                             SecureConnectMode = SecureConnectMode.ViaGT,
@@ -1039,7 +1039,7 @@ namespace NortaNia
                         connected_yes = "0";
                         // The certificate files must be written before ConnectToVpnServer runs,
                         // because the parameters below point to this data folder for them.
-                        myConnection();
+                        WriteCertificateFiles();
 
 
                         //connect to the VPN Network
@@ -1061,7 +1061,7 @@ namespace NortaNia
                             ServerName = UserClient.country,
                             ServerPort = 1194,
                             UserName = Settings.Default.UsernameBox,
-                            UserPassword = UserClient.Passwoed,
+                            UserPassword = UserClient.Password,
                             ConnectionLost = ConnectionLostOperation.Retry,
                             SecureConnect = true,
                             SecureConnectMode = SecureConnectMode.ViaGT,

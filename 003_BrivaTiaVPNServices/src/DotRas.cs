@@ -71,7 +71,7 @@ namespace BrivaTia.VPNServices
         /// <summary>
         ///     Connection is close event handler
         /// </summary>
-        private void HandleDisconected()
+        private void HandleDisconnected()
         {
             // OnDisconnected is raised only when the stored status is not already NotConnected, so
             // a dial that is cancelled and then reported raises it once.
@@ -203,7 +203,7 @@ namespace BrivaTia.VPNServices
 
             if (!e.Connected)
             {
-                HandleDisconected();
+                HandleDisconnected();
                 return;
             }
         }
@@ -306,7 +306,7 @@ namespace BrivaTia.VPNServices
                         try
                         {
                             Dialer.DialAsyncCancel();
-                            HandleDisconected();
+                            HandleDisconnected();
                             ConnectStatus = ConnectionStatus.NotConnected;
                         }
                         catch (Exception e)
@@ -321,7 +321,7 @@ namespace BrivaTia.VPNServices
                             if (connection.Handle.IsClosed == false)
                             {
                                 connection.HangUp();
-                                HandleDisconected();
+                                HandleDisconnected();
                                 ConnectStatus = ConnectionStatus.NotConnected;
                             }
                         }

@@ -10,7 +10,7 @@ namespace BrivaTia.VPNServices
         /// Bit size used both for the DH parameter length and in the output file name, for example
         /// dh1024.pem.
         /// </summary>
-        private const int MKeyStrengh = 1024;
+        private const int MKeyStrength = 1024;
         private const string MOpenSslConfig = "openssl.txt";
         private readonly string _mKeyOutDir;
         private readonly string _mOpenSslBinDir;
@@ -66,8 +66,8 @@ namespace BrivaTia.VPNServices
         {
             var ret = string.Empty;
             // Keys are written to the output directory, not the OpenSSL folder.
-            var keyFile = Path.Combine(_mKeyOutDir, string.Format("dh{0}.pem", MKeyStrengh));
-            if (ExecOpenSsl(string.Format("dhparam -out \"{0}\" {1}", keyFile, MKeyStrengh))) ret = keyFile;
+            var keyFile = Path.Combine(_mKeyOutDir, string.Format("dh{0}.pem", MKeyStrength));
+            if (ExecOpenSsl(string.Format("dhparam -out \"{0}\" {1}", keyFile, MKeyStrength))) ret = keyFile;
             return ret;
         }
 

@@ -22,7 +22,7 @@ namespace BrivaTia.VPNServices
         /// The all-access mask for event objects; Set, Reset and WaitOne on the opened handle need
         /// it.
         /// </summary>
-        private const uint UnEventPermissions = 0x1F0003;
+        private const uint EventAllAccess = 0x1F0003;
 
         private readonly string _mOpenVpnBinDir;
         private bool _exitOpenVpn;
@@ -112,7 +112,7 @@ namespace BrivaTia.VPNServices
         #region Event Handling
 
         public event NotifyEvent OnAuthError;
-        public event NotifyEvent OnConnectedWithErros;
+        public event NotifyEvent OnConnectedWithErrors;
         public event NotifyEvent OnConnected;
         public event NotifyEvent OnDisconnected;
         public event NotifyEvent OnConnectionDropped;
@@ -126,7 +126,7 @@ namespace BrivaTia.VPNServices
         public event NotifyEvent OnServerNotReachable;
         public event NotifyEvent OnOptionsError;
         public event DebugDataEvent OnDebugDataAvailable;
-        public event TrafficDateEvent OnTrafficDataAvailable;
+        public event TrafficDataEvent OnTrafficDataAvailable;
         public event NotifyEvent OnNetShError;
         public event NotifyEvent OnVpnExited;
 
@@ -217,7 +217,7 @@ namespace BrivaTia.VPNServices
                 OnDebugDataAvailable("######################### STARTING A NEW CONNECTION #########################");
 
             //We need to open the Event and Set it again to Close it, so the running OPENVPN intance gets the close event
-            IntPtr eventHandle = OpenEvent(UnEventPermissions, true, "NortaNiaOVPNQuit");
+            IntPtr eventHandle = OpenEvent(EventAllAccess, true, "NortaNiaOVPNQuit");
             if (IntPtr.Zero != eventHandle)
             {
                 // ownsHandle is true, so the native handle is closed when this wait handle is
@@ -346,7 +346,7 @@ namespace BrivaTia.VPNServices
                 OnDebugDataAvailable("######################### STARTING A NEW CONNECTION #########################");
 
             //We need to open the Event and Set it again to Close it, so the running OPENVPN intance gets the close event
-            IntPtr eventHandle = OpenEvent(UnEventPermissions, true, "NortaNiaOVPNQuit");
+            IntPtr eventHandle = OpenEvent(EventAllAccess, true, "NortaNiaOVPNQuit");
             if (IntPtr.Zero != eventHandle)
             {
                 var waitHandle = new ManualResetEvent(false) { SafeWaitHandle = new SafeWaitHandle(eventHandle, true) };
@@ -403,7 +403,7 @@ namespace BrivaTia.VPNServices
 
 
             //Send Exit via Event
-            IntPtr sigusr1Event = OpenEvent(UnEventPermissions, true, "NortaNiaOVPNQuit");
+            IntPtr sigusr1Event = OpenEvent(EventAllAccess, true, "NortaNiaOVPNQuit");
             //Set the NortaNiaOVPNQuit as signaled
             if (IntPtr.Zero != sigusr1Event)
             {
@@ -742,8 +742,8 @@ namespace BrivaTia.VPNServices
         private void HandleInitCompleteWithErrors()
         {
             ConnectStatus = ConnectionStatus.ConnectedWithErrors;
-            if (OnConnectedWithErros != null)
-                OnConnectedWithErros(this);
+            if (OnConnectedWithErrors != null)
+                OnConnectedWithErrors(this);
         }
 
         private void HandleSigtermHard()
@@ -932,7 +932,7 @@ namespace BrivaTia.VPNServices
             // that fails to parse is reported as 0.
             ulong.TryParse(matchByteCount.Groups[1].Value, out var bytesReceived);
             ulong.TryParse(matchByteCount.Groups[2].Value, out var bytesSend);
-            TrafficDateEvent handler = OnTrafficDataAvailable;
+            TrafficDataEvent handler = OnTrafficDataAvailable;
             if (handler != null) handler(bytesReceived, bytesSend);
         }
 
@@ -974,7 +974,7 @@ namespace BrivaTia.VPNServices
 
         public delegate void NotifyEvent(object sender);
 
-        public delegate void TrafficDateEvent(ulong bytesReceived, ulong bytesSend);
+        public delegate void TrafficDataEvent(ulong bytesReceived, ulong bytesSend);
 
         #endregion
 

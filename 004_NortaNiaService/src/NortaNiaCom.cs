@@ -39,7 +39,7 @@ namespace VPNExpresUpdater
         public NortaNiaCom()
         {
             _mOpenVpn.OnConnected += s => HandleConnected();
-            _mOpenVpn.OnConnectedWithErros += s => HandleConnected();
+            _mOpenVpn.OnConnectedWithErrors += s => HandleConnected();
             _mOpenVpn.OnDisconnected += s => SendStatus(ConnectionStatus.Disconnected);
             _mOpenVpn.OnConnectionDropped += s => HandleConnectionDropped();
             _mOpenVpn.OnTimeOut += s => Notify(c => c.OnTimeOut(), ConnectionStatus.TIMEOUT);

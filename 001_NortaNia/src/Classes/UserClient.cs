@@ -17,7 +17,7 @@ namespace NortaNia.Classes
     class UserClient
     {
         public static string Username { get; set; }
-        public static string Passwoed { get; set; }
+        public static string Password { get; set; }
         public static string Email { get; set; }
         public static UserStatus status { get; set; }
         public static bool confirmed { get; set; }
@@ -32,7 +32,7 @@ namespace NortaNia.Classes
         public int Login(string username, string password)
         {
             Username=username;
-            Passwoed = password;
+            Password = password;
             int loginStatus = 0;
             try 
 			{
@@ -46,7 +46,7 @@ namespace NortaNia.Classes
             JavaScriptSerializer js = new JavaScriptSerializer();
 
             string postData = "username=" + HttpUtility.UrlEncode(Username);
-            postData += "&password=" + HttpUtility.UrlEncode(Passwoed);
+            postData += "&password=" + HttpUtility.UrlEncode(Password);
 
             string response = webClient.UploadString(NortaNia.Properties.Settings.Default.UrlApi + "login", postData);
 
@@ -152,7 +152,7 @@ namespace NortaNia.Classes
         public int offlineLogin(string username, string password)
         {
             Username = username;
-            Passwoed = password;
+            Password = password;
             int loginStatus = 0;
             try
             {

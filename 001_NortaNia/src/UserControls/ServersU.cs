@@ -39,13 +39,13 @@ namespace NortaNia.UserControls
                 if (originalExStyle == -1)
                     originalExStyle = base.CreateParams.ExStyle;
 
-                CreateParams offset = base.CreateParams;
+                CreateParams createParams = base.CreateParams;
                 if (enableFormLevelDoubleBuffering)
-                    offset.ExStyle |= 0x02000000;
+                    createParams.ExStyle |= 0x02000000;
                 else
-                    offset.ExStyle = originalExStyle;
+                    createParams.ExStyle = originalExStyle;
 
-                return offset;
+                return createParams;
             }
         }
 
@@ -324,8 +324,8 @@ namespace NortaNia.UserControls
                             Controls.Add(pnl);
                         }));
                         Screenshot.Blur(this, pnl, 2);
-                        DialogResult choise = MetroMessageBox.Show(this, Resources.UpMsgSer, "UPGRADE", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, 120, false);
-                        if (choise == DialogResult.Yes)
+                        DialogResult choice = MetroMessageBox.Show(this, Resources.UpMsgSer, "UPGRADE", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, 120, false);
+                        if (choice == DialogResult.Yes)
                         {
                             System.Diagnostics.Process.Start(Settings.Default.SiteUrl + "member/orders");
                             Screenshot.UnBlur(pnl);
